@@ -1,0 +1,47 @@
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Forwards the horizontal scroll position to the tabs and marks the info pane as dragging while a
+/// drag is in progress.
+/// </summary>
+public class ScrollPaneHandler : UnityEngine.MonoBehaviour, IBeginDragHandler,IEndDragHandler, IDragHandler
+{
+    public TabHandler tabs;
+    public InfoPane ui;
+
+    public UnityEngine.UI.ScrollRect sr;
+    public float prevPos;
+
+    void Start()
+    {
+        sr = GetComponent<UnityEngine.UI.ScrollRect>();
+        prevPos = 0;
+
+    }
+
+    private void Update()
+    {
+        // prevPos is never updated after Start, so ProcessScroll runs on every frame in which the
+        // position is not 0.
+        if (sr.horizontalNormalizedPosition != prevPos)
+            tabs.ProcessScroll(sr.horizontalNormalizedPosition);
+
+    }
+
+    public void OnBeginDrag(PointerEventData eventData)
+    {
+        ui.dragging = true;
+    }
+    public void OnEndDrag(PointerEventData eventData)
+    {
+        ui.dragging = false;
+    }
+
+    /// <summary>
+    /// Set again on each drag event as well as at drag start.
+    /// </summary>
+    public void OnDrag(PointerEventData data)
+    {
+        ui.dragging = true;
+    }
+}

@@ -75,7 +75,7 @@ public class CommsHandler : MonoBehaviour {
             if (task.IsFaulted) {
             } else if (task.IsCompleted) {
                 DataSnapshot snapshot = task.Result;
-                foreach (KeyValuePair<string, string> entry in snapshot.Value as Dictionary<string, string>)
+                foreach (KeyValuePair<string, object> entry in snapshot.Value as Dictionary<string, object>)
                 {
                     // Keys have the form "<position>_llptm_<lap>" with a 1-based position, so
                     // "3_llptm_12" stores the value at cars[2].llptm[12].
@@ -83,7 +83,7 @@ public class CommsHandler : MonoBehaviour {
                     int carPos = int.Parse(result[0]);
                     int lapNo = int.Parse(result[1]);
                     Debug.Log(leaderboard.cars);
-                    leaderboard.cars[carPos-1].llptm[lapNo] = float.Parse(entry.Value);
+                    leaderboard.cars[carPos-1].llptm[lapNo] = System.Convert.ToSingle(entry.Value);
                 }
             }
         });
@@ -96,7 +96,7 @@ public class CommsHandler : MonoBehaviour {
             if (task.IsFaulted) {
             } else if (task.IsCompleted) {
                 DataSnapshot snapshot = task.Result;
-                foreach (KeyValuePair<string, string> entry in snapshot.Value as Dictionary<string, string>)
+                foreach (KeyValuePair<string, object> entry in snapshot.Value as Dictionary<string, object>)
                 {
                     // Keys here split on "_gtatcl_", so "5_gtatcl_7" stores the value at
                     // cars[4].gtlatcl[7].
@@ -104,7 +104,7 @@ public class CommsHandler : MonoBehaviour {
                     int carPos = int.Parse(result[0]);
                     int lapNo = int.Parse(result[1]);
                     Debug.Log(leaderboard.cars);
-                    leaderboard.cars[carPos-1].gtlatcl[lapNo] = float.Parse(entry.Value);
+                    leaderboard.cars[carPos-1].gtlatcl[lapNo] = System.Convert.ToSingle(entry.Value);
                 }
             }
         });

@@ -354,6 +354,7 @@ public class LeaderboardData
     public LeaderboardData(DataSnapshot data, CommsHandler ch)
     {
         comms = ch;
+        comms.leaderboard = this;
         game = Game.instance;
 
         time_next_multiplier = 1;

@@ -137,7 +137,9 @@ public class Scene
         {
             Button b = Make<Button>(title, tabs.transform);
             b.transform.localPosition = new Vector3(tabButtons.Count * 270 + 135, 0, 0);
-            Make<Text>("Label", b.transform).text = title;
+            Text label = Make<Text>("Label", b.transform);
+            label.text = title;
+            label.color = new Color(0.5f, 0.5f, 0.5f);
             tabButtons.Add(b.gameObject);
         }
         tabs.buttons = tabButtons.ToArray();
@@ -146,13 +148,13 @@ public class Scene
         tabs.normalColor = new Color(0.5f, 0.5f, 0.5f);
         tabs.panelXTarget = new float[] { 0, -1080, -2160, -3240 };
         tabs.dragThreshholds = new float[] { -0.1f, 0.05f, 0.28f, 0.38f, 0.61f, 0.72f, 0.95f, 1.1f };
-        tabs.sliderHandle = Make<Image>("Slider Handle", panel).transform;
         tabs.scrollPane = s.scrollPane;
         s.scrollPane.tabs = tabs;
         s.scrollPane.ui = ui;
         s.tabHilite = Make<TabHilite>("Tab Underline", tabs.transform);
         s.tabHilite.scroller = main;
-        s.tabHilite.offset = new AnimationCurve(new Keyframe(0, 0.125f), new Keyframe(1, 0.875f));
+        s.tabHilite.offset = new AnimationCurve(new Keyframe(0, 0.125f), new Keyframe(1, 0.62f));
+        tabs.sliderHandle = s.tabHilite.transform;
         s.tabHilite.xScale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 1.5f), new Keyframe(1, 1));
 
         // The side list of positions, which slides out of view when the panel is high.

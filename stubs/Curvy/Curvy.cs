@@ -80,7 +80,7 @@ namespace FluffyUnderware.Curvy.Controllers
         public CurvySpline Spline
         {
             get => spline;
-            set { spline = value; Prepare(); Place(); }
+            set { spline = value; Prepare(); }
         }
 
         /// <summary>Metres along the spline: wrapped on a closed spline, clamped on an open one.</summary>
@@ -104,6 +104,8 @@ namespace FluffyUnderware.Curvy.Controllers
             IsInitialized = true;
             AbsolutePosition = InitialPosition * spline.Length;
         }
+
+        void Update() => Place();
 
         void Place()
         {

@@ -195,6 +195,7 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (p == parentRef && p != null) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
             parentRef?.children.Remove(this);

@@ -14,6 +14,8 @@ public class StartTests
         Assert.False(race.game.panelConnecting.activeSelf);
         Assert.Equal(3, race.game.cars.Count);
         Assert.Equal(new[] { "CCC", "BBB", "AAA" }, race.Rows().Select(r => r.tfCode[0].text));
+        CarData third = race.game.comms.leaderboard.cars[2];
+        Assert.Equal((63f, 2f), (third.llptm[1], third.gtlatcl[1]));
         race.NoErrors();
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-        public Texture mainTexture;
         public Vector2 GetTextureOffset(string property) => offsets.TryGetValue(property, out Vector2 v) ? v : Vector2.zero;
         public void SetTextureOffset(string property, Vector2 offset) => offsets[property] = offset;
     }

@@ -163,7 +163,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component
@@ -177,7 +176,6 @@ namespace UnityEngine
         public override Transform transform => this;
         public Transform parent { get => parentRef; set => SetParent(value); }
         public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         internal void Become(Transform t)
         {
@@ -247,7 +245,6 @@ namespace UnityEngine
             parentRef.children.Insert(Math.Min(i, parentRef.children.Count), this);
         }
         public int GetSiblingIndex() => parentRef == null ? 0 : parentRef.children.IndexOf(this);
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     /// <summary>anchoredPosition is the local x and y; offsets and rect are plain values that the host lays out.</summary>

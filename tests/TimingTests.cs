@@ -125,13 +125,20 @@ public class TrackTests
     [Fact]
     public void GridPitLaneHidingAndPace()
     {
-        var race = new Race(3).Start();
+        var race = new Race(3);
+        race.td["lb_st"] = "W";
+        for (int n = 1; n <= 3; n++) { race.Car(n, "pos", 4 - n); race.Car(n, "u", Race.Pass(4, 1, 1004 - n, 8)); }
+        race.Start();
         Game game = race.game;
         Car second = race.CarOf("BBB");
-
-        race.Edit(r => r.td["lb_st"] = "W", 0.1f);
         Assert.Equal(new[] { 2942.5f, 2935f, 2927.5f }, game.cars.Select(c => c.controller.AbsolutePosition));
-        race.Edit(r => r.td["lb_st"] = "G", 0.1f);
+
+        race.Edit(r => r.td["lb_st"] = "G", 2);
+        Assert.All(game.cars, c => Assert.InRange(c.controller.AbsolutePosition, 0, c.dataEstPos));
+        race.Edit(r => { for (int n = 1; n <= 3; n++) r.Car(n, "u", Race.Pass(5, 2, 1012 - n, 8)); });
+        float[] order = game.cars.Select(c => c.controller.AbsolutePosition).ToArray();
+        Assert.All(order, p => Assert.InRange(p, 500, 1000));
+        Assert.Equal(order.OrderByDescending(p => p), order);
 
         race.Edit(r => r.Car(2, "isinpit", "P"), 0.2f);
         Assert.Same(game.pitSpline, second.controller.Spline);

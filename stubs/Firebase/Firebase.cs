@@ -1,6 +1,7 @@
 // Stand-in for the Firebase Unity SDK and the Realtime Database server. The database is a JSON file:
 // https://<databaseId>.firebaseio.com/ is read from <databaseId>.json in FirebaseDatabase.Folder.
-// No network. Listeners are raised on the engine's loop when the file changes on disk.
+// No network. As a server answers over the network, a read and the first data of a listener arrive on
+// a later frame of the engine's loop; listeners are raised there when the file changes on disk.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -151,16 +152,25 @@ namespace Firebase.Database
 
         DataSnapshot Snapshot(out string text) => new DataSnapshot(Key, new DataSnapshot(null, db.Read(out text)).Child(path).Value);
 
-        public Task<DataSnapshot> GetValueAsync() => Task.FromResult(Snapshot(out _));
+        /// <summary>The answer arrives at the start of the next frame.</summary>
+        public Task<DataSnapshot> GetValueAsync()
+        {
+            var answer = new TaskCompletionSource<DataSnapshot>();
+            NextFrame(() => answer.SetResult(Snapshot(out _)));
+            return answer.Task;
+        }
 
-        /// <summary>Attaching raises the handler for every existing child.</summary>
+        /// <summary>Attaching raises the handler for every existing child, at the start of the next frame.</summary>
         public event EventHandler<ChildChangedEventArgs> ChildAdded
         {
             add
             {
                 Listen();
                 added += value;
-                foreach (DataSnapshot child in Snapshot(out _).Children) value(this, new ChildChangedEventArgs(child, null));
+                NextFrame(() =>
+                {
+                    foreach (DataSnapshot child in Snapshot(out _).Children) value(this, new ChildChangedEventArgs(child, null));
+                });
             }
             remove => added -= value;
         }
@@ -169,6 +179,13 @@ namespace Firebase.Database
         {
             add { Listen(); changed += value; }
             remove => changed -= value;
+        }
+
+        static void NextFrame(Action arrive)
+        {
+            Action once = null;
+            once = () => { Engine.beforeFrame -= once; arrive(); };
+            Engine.beforeFrame += once;
         }
 
         void Listen()

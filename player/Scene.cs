@@ -18,7 +18,7 @@ public class Scene
     public TabHilite tabHilite;
     public NestedScrollview leaderboardList, championshipList;
     public SlideToPos sideSlide;
-    public Button chartButton;
+    public Button chartButton, topCameraButton;
 
     /// <summary>Builds the scene on the database file path (its folder holds the database, its name is the database id).</summary>
     public static Scene Build(string databaseFile)
@@ -61,6 +61,8 @@ public class Scene
         cam.gameObject.tag = "MainCamera";
         cam.transform.position = new Vector3(500, 150, -300);
         CamMover mover = game.camMover = cam.gameObject.AddComponent<CamMover>();
+        s.topCameraButton = Make<Button>("Top Camera", canvas);
+        s.topCameraButton.onClick.AddListener(mover.SetTopCamera);
         mover.target = s.camTarget.transform;
         mover.topCamPos = new GameObject("Top Cam Pos").transform;
         mover.height = mover.defaultHeight = 150;
@@ -106,11 +108,13 @@ public class Scene
         ui.scrollContentMain = mainContent;
         ScrollRect ldrScroll = Make<ScrollRect>("Leaderboard Scroll", mainContent);
         ldrScroll.rectTransform().rect = new Rect(0, 0, 1080, 1200);
+        ldrScroll.horizontal = false;
         ui.scrollContentLdrBd = ldrScroll.content = Rect("Leaderboard Content", ldrScroll.transform, 0, 0, 1080, 1200);
         ui.carButtons = Rect("Car Buttons", ui.scrollContentLdrBd, 0, 0, 1080, 1200);
         ScrollRect champScroll = Make<ScrollRect>("Championship Scroll", mainContent);
         champScroll.transform.localPosition = new Vector3(2160, 0, 0);
         champScroll.rectTransform().rect = new Rect(0, 0, 1080, 1200);
+        champScroll.horizontal = false;
         ui.scrollContentChamp = champScroll.content = Rect("Championship Content", champScroll.transform, 0, 0, 1080, 1200);
         ui.i = Make<Image>("Background", panel);
         ui.titlesPanel = Rect("Titles", panel, 0, 1300, 4320, 80);
@@ -129,7 +133,7 @@ public class Scene
         ChampionshipHandler champ = s.championship = ui.scrollContentChamp.gameObject.AddComponent<ChampionshipHandler>();
         champ.champButtonPrefab = ChampionshipButtonPrefab();
 
-        // Tabs over the pane.
+        // Tabs over the pane; tapping one scrolls the pane to it. The first tab's label starts lit.
         TabHandler tabs = s.tabs = Make<TabHandler>("Tabs", panel);
         tabs.rectTransform().anchoredPosition = new Vector2(0, 1400);
         var tabButtons = new List<GameObject>();
@@ -137,13 +141,14 @@ public class Scene
         {
             Button b = Make<Button>(title, tabs.transform);
             b.transform.localPosition = new Vector3(tabButtons.Count * 270 + 135, 0, 0);
+            int tab = tabButtons.Count;
+            b.onClick.AddListener(() => tabs.SetTab(tab));
             Text label = Make<Text>("Label", b.transform);
             label.text = title;
-            label.color = new Color(0.5f, 0.5f, 0.5f);
+            label.color = tab == 0 ? Color.white : new Color(0.5f, 0.5f, 0.5f);
             tabButtons.Add(b.gameObject);
         }
         tabs.buttons = tabButtons.ToArray();
-        tabs.hilite = Make<Image>("Tab Hilite", tabs.transform).gameObject;
         tabs.hiliteColor = Color.white;
         tabs.normalColor = new Color(0.5f, 0.5f, 0.5f);
         tabs.panelXTarget = new float[] { 0, -1080, -2160, -3240 };
@@ -152,12 +157,13 @@ public class Scene
         s.scrollPane.tabs = tabs;
         s.scrollPane.ui = ui;
         s.tabHilite = Make<TabHilite>("Tab Underline", tabs.transform);
+        tabs.hilite = s.tabHilite.gameObject;
         s.tabHilite.scroller = main;
         s.tabHilite.offset = new AnimationCurve(new Keyframe(0, 0.125f), new Keyframe(1, 0.62f));
         tabs.sliderHandle = s.tabHilite.transform;
         s.tabHilite.xScale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 1.5f), new Keyframe(1, 1));
 
-        // The side list of positions, which slides out of view when the panel is high.
+        // The side list of positions, which shows while the panel is at the top.
         SidePanel side = game.sidePanel = Make<SidePanel>("Side Panel", canvas);
         side.transform.position = new Vector3(1000, 1800, 0);
         side.rectTransform().rect = new Rect(0, 0, 80, 600);

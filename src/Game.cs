@@ -61,6 +61,7 @@ public class Game : MonoBehaviour
     void Start()
     {
         panelConnecting.SetActive(true);
+        camMover.SetLoadCamera();
     }
 
     public void RegisterScene(TrackInfo track)

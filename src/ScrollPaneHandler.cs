@@ -11,6 +11,7 @@ public class ScrollPaneHandler : UnityEngine.MonoBehaviour, IBeginDragHandler,IE
 
     public UnityEngine.UI.ScrollRect sr;
     public float prevPos;
+    bool moved;
 
     void Start()
     {
@@ -21,10 +22,14 @@ public class ScrollPaneHandler : UnityEngine.MonoBehaviour, IBeginDragHandler,IE
 
     private void Update()
     {
-        // prevPos is never updated after Start, so ProcessScroll runs on every frame in which the
-        // position is not 0.
-        if (sr.horizontalNormalizedPosition != prevPos)
-            tabs.ProcessScroll(sr.horizontalNormalizedPosition);
+        // prevPos is the last position processed, so ProcessScroll runs on every frame in which the
+        // position has moved, and once more on the frame after it stops: the tab strip and its
+        // underline only stand at a new position a frame later, and the lit label is read from them.
+        if (sr.horizontalNormalizedPosition != prevPos || moved)
+        {
+            moved = sr.horizontalNormalizedPosition != prevPos;
+            tabs.ProcessScroll(prevPos = sr.horizontalNormalizedPosition);
+        }
 
     }
 

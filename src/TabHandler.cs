@@ -94,8 +94,7 @@ public class TabHandler : MonoBehaviour {
     //figure out which tab is currently closest to the handle, highlight that text
     float minDist = 9999;
     int minDistIndex = 0;
-    // The last button is skipped in the nearest-tab search.
-    for(int i = 0; i < buttons.Length-1; i++){
+    for(int i = 0; i < buttons.Length; i++){
       float dist = (Mathf.Abs (buttons [i].transform.position.x - sliderHandle.position.x)/200 - 0.1f)*game.screenScale;
       if (dist < minDist) {
         minDist = dist;

@@ -84,12 +84,17 @@ public class CameraTests
     }
 
     [Fact]
-    public void TopChaseAndLoadingViews()
+    public void LoadingTopAndChaseViews()
     {
-        var race = new Race(2).Start();
+        var race = new Race(2).Start(0);
         CamMover mover = race.game.camMover;
         CamTarget ct = race.scene.camTarget;
-        mover.SetTopCamera();
+        Engine.Step(0.0001f);
+        Assert.True(race.game.panelConnecting.activeSelf);
+        Assert.True((mover.loadPos - mover.transform.position).magnitude < 1);
+
+        Engine.Run(1);
+        Engine.Invoke(() => race.scene.topCameraButton.onClick.Invoke());
         Assert.True(mover.topCam);
         Assert.Same(race.game.trackInfo.cameraBounds, ct.target);
         Assert.Equal(600, mover.height);
@@ -97,14 +102,11 @@ public class CameraTests
         Vector3 bounds = ct.target.position;
         Assert.True((ct.transform.position - (bounds + ct.target.forward * 20 + ct.target.up * 6)).magnitude < 10);
 
-        race.game.SetTargetCar(race.CarOf("BBB").btn);
+        Engine.Invoke(() => race.CarOf("BBB").btn.GetComponentInChildren<Button>().onClick.Invoke());
         Assert.False(mover.topCam);
         Assert.Equal(150 + ct.transform.position.y, mover.height, 3);
         Assert.Same(race.CarOf("BBB").transform, ct.target);
-
-        mover.SetLoadCamera();
-        Assert.True(mover.loadPos == mover.transform.position);
-        Assert.Equal(45, mover.transform.eulerAngles.x, 1);
+        race.NoErrors();
     }
 }
 
@@ -161,27 +163,56 @@ public class PanelTests
 
 public class TabTests
 {
+    static int[] Lit(Scene s) => Enumerable.Range(0, 4).Where(i => s.tabs.buttons[i].GetComponentInChildren<Text>().color == s.tabs.hiliteColor).ToArray();
+
+    static void TapTab(Scene s, int tab)
+    {
+        Engine.Invoke(() => s.tabs.buttons[tab].GetComponent<Button>().onClick.Invoke());
+        Engine.Run(0.1f);
+    }
+
+    /// <summary>A sideways swipe over the leaderboard list, as the event system hands it on: the list gives the drag to the pane.</summary>
+    static void Swipe(Scene s, float dx)
+    {
+        var e = new PointerEventData(EventSystem.current) { delta = new Vector2(dx / 10, 0) };
+        Engine.Invoke(() => { s.leaderboardList.sr.OnBeginDrag(e); s.leaderboardList.OnBeginDrag(e); });
+        ScrollRect pane = e.pointerDrag.GetComponent<ScrollRect>();
+        for (int i = 0; i < 10; i++)
+        {
+            Engine.Invoke(() => { pane.OnDrag(e); s.scrollPane.OnDrag(e); });
+            Engine.Step(1 / 30f);
+        }
+        Engine.Invoke(() => { pane.OnEndDrag(e); s.scrollPane.OnEndDrag(e); });
+    }
+
     [Fact]
-    public void TabsScrollThePaneSnapAndLightTheirLabel()
+    public void TabTapsAndSwipesScrollThePaneSnapAndLightTheirLabel()
     {
         var race = new Race(3).Start();
         Scene s = race.scene;
         ScrollRect pane = s.scrollPane.sr;
-        s.tabs.SetTab(2);
+        Assert.Equal(new[] { 0 }, Lit(s));
+        TapTab(s, 2);
         Assert.Equal(2 / 3f, pane.horizontalNormalizedPosition, 3);
-        Engine.Run(0.1f);
         Assert.Equal(0.125f + 0.495f * 2 / 3, s.tabHilite.transform.position.x / 1080, 2);
+        Assert.Equal(new[] { 2 }, Lit(s));
+        TapTab(s, 3);
+        Assert.Equal(new[] { 3 }, Lit(s));
+        TapTab(s, 0);
+        Assert.Equal(new[] { 0 }, Lit(s));
+        Assert.Equal(0f, s.tabs.transform.position.x);
 
-        pane.horizontalNormalizedPosition = 0.45f;
+        Swipe(s, -0.45f * 3240);
+        Assert.False(race.game.ui.dragging);
         Engine.Run(3);
         Assert.InRange(pane.horizontalNormalizedPosition, 0.37f, 0.39f);
         Assert.Equal(1, s.tabs.selectedTab);
-        Assert.Equal(new[] { 1 }, Enumerable.Range(0, 4).Where(i => s.tabs.buttons[i].GetComponentInChildren<Text>().color == s.tabs.hiliteColor));
+        Assert.Equal(new[] { 1 }, Lit(s));
 
-        s.scrollPane.OnBeginDrag(null);
-        Assert.True(race.game.ui.dragging);
-        s.scrollPane.OnEndDrag(null);
-        Assert.False(race.game.ui.dragging);
+        Swipe(s, -3000);
+        Engine.Run(1);
+        Assert.Equal((1f, 3), (pane.horizontalNormalizedPosition, s.tabs.selectedTab));
+        Assert.Equal(new[] { 3 }, Lit(s));
 
         race.game.ui.scrollContentLdrBd.anchoredPosition = new Vector2(-1100, 0);
         Engine.Run(0.1f);

@@ -41,7 +41,8 @@ namespace UnityEngine.UI
 
     /// <summary>
     /// Normalized positions are read from and written to content's anchoredPosition over the range by which
-    /// content's rect exceeds this object's rect; a drag moves content by the pointer's delta on the enabled axes.
+    /// content's rect exceeds this object's rect; a drag moves content by the pointer's delta on the enabled axes,
+    /// and once it has ended content is brought back within that range.
     /// </summary>
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
@@ -65,6 +66,15 @@ namespace UnityEngine.UI
         {
             get { float range = content.rect.height - view.height; return range <= 0 ? 0 : 1 - content.anchoredPosition.y / range; }
             set => content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1 - value) * (content.rect.height - view.height));
+        }
+
+        void Update()
+        {
+            if (dragging) return;
+            Vector2 p = content.anchoredPosition;
+            if (horizontal) p.x = Mathf.Clamp(p.x, -Mathf.Max(0, content.rect.width - view.width), 0);
+            if (vertical) p.y = Mathf.Clamp(p.y, 0, Mathf.Max(0, content.rect.height - view.height));
+            content.anchoredPosition = p;
         }
 
         public void OnBeginDrag(PointerEventData eventData) => dragging = true;

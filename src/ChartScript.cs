@@ -136,11 +136,10 @@ public class ChartScript : MonoBehaviour
             return;
         }
 
-        // The guard is set before the race check. If no race is running, it stays set until a hide
-        // or a pause clears it.
-        _isOpeningChart = true;
-
+        // The guard is set after the race check, so an open outside a race leaves it clear.
         if (!isRace) return;
+
+        _isOpeningChart = true;
 
         if (isFirstTimeLoad)
         {

@@ -22,6 +22,16 @@ public class ChartTests
         Assert.Null(View());
         race.Edit(r => r.td["lb_evcd"] = "r3", 0.1f);
         Assert.True(button.activeSelf);
+
+        Engine.Invoke(() => race.scene.chartButton.onClick.Invoke());
+        Engine.Pause(true);
+        race.Edit(r => r.td["lb_evcd"] = "Q5", 0.1f);
+        Engine.Pause(false);
+        Assert.Null(View());
+        race.Edit(r => r.td["lb_evcd"] = "R6", 0.1f);
+        Engine.Invoke(() => race.scene.chartButton.onClick.Invoke());
+        Assert.True(View().isShown);
+        Engine.Invoke(() => View().Navigate("uniwebview://close"));
         race.NoErrors();
     }
 

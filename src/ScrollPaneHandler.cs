@@ -11,7 +11,6 @@ public class ScrollPaneHandler : UnityEngine.MonoBehaviour, IBeginDragHandler,IE
 
     public UnityEngine.UI.ScrollRect sr;
     public float prevPos;
-    bool moved;
 
     void Start()
     {
@@ -22,14 +21,9 @@ public class ScrollPaneHandler : UnityEngine.MonoBehaviour, IBeginDragHandler,IE
 
     private void Update()
     {
-        // prevPos is the last position processed, so ProcessScroll runs on every frame in which the
-        // position has moved, and once more on the frame after it stops: the tab strip and its
-        // underline only stand at a new position a frame later, and the lit label is read from them.
-        if (sr.horizontalNormalizedPosition != prevPos || moved)
-        {
-            moved = sr.horizontalNormalizedPosition != prevPos;
-            tabs.ProcessScroll(prevPos = sr.horizontalNormalizedPosition);
-        }
+        // ProcessScroll runs on every frame: the snap between two tabs moves the pane itself, and a
+        // tap's tab strip and underline only stand at the new position a frame later.
+        tabs.ProcessScroll(sr.horizontalNormalizedPosition);
 
     }
 

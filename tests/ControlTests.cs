@@ -182,6 +182,8 @@ public class TabTests
             Engine.Invoke(() => { pane.OnDrag(e); s.scrollPane.OnDrag(e); });
             Engine.Step(1 / 30f);
         }
+        for (int i = 0; i < 9; i++)
+            Engine.Step(1 / 30f); // the finger holds still before it lifts
         Engine.Invoke(() => { pane.OnEndDrag(e); s.scrollPane.OnEndDrag(e); });
     }
 

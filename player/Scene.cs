@@ -20,11 +20,11 @@ public class Scene
     public SlideToPos sideSlide;
     public Button chartButton, topCameraButton;
 
-    /// <summary>Builds the scene on the database file path (its folder holds the database, its name is the database id).</summary>
-    public static Scene Build(string databaseFile)
+    /// <summary>Builds the scene on the database file path (its folder holds the database, its name is the database id), on a screen of the given size.</summary>
+    public static Scene Build(string databaseFile, int screenWidth = 1080, int screenHeight = 1920)
     {
         Engine.Reset();
-        Screen.SetResolution(1080, 1920, false);
+        Screen.SetResolution(screenWidth, screenHeight, false);
         Firebase.Database.FirebaseDatabase.Folder = Path.GetDirectoryName(Path.GetFullPath(databaseFile));
         var s = new Scene();
         Transform canvas = Rect("Canvas", null, 0, 0, 1080, 1920);

@@ -320,8 +320,8 @@ public class Car : MonoBehaviour, IComparable<Car> {
 
 
     public void Accel(float amount) {
-        // Gain scales with current speed, so from 0 the car never accelerates.
-        float accelNormalized = speed / topSpeed;
+        // Gain falls off as speed nears top speed.
+        float accelNormalized = 1 - speed / topSpeed;
         speed += (Time.deltaTime * accel * amount * accelNormalized);
         speed = Mathf.Clamp(speed, 0, topSpeed);
     }

@@ -148,6 +148,8 @@ public class CarButton : MonoBehaviour
 			return t.ToString("N4");
 		}
 
+		// Rounded to the shown 0.0001 s first, so a fraction that rounds up carries into the seconds.
+		t = Mathf.RoundToInt(t * 10000) / 10000f;
 		int minutes = Mathf.FloorToInt(t / 60F);
 		int seconds = (int)(t - minutes * 60);
 		int fraction = Mathf.RoundToInt((t % 1) * 10000);

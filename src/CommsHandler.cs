@@ -50,6 +50,7 @@ public class CommsHandler : MonoBehaviour {
         timingData = FirebaseDatabase.DefaultInstance.GetReference("td");
         timingData.GetValueAsync().ContinueWith(task => {
             if (task.IsFaulted) {
+                Debug.LogError("Could not load timing data: " + task.Exception.GetBaseException().Message);
             } else if (task.IsCompleted) {
                 // The leaderboard must exist before the chart loads and listeners run, since they
                 // index leaderboard.cars.
@@ -73,6 +74,7 @@ public class CommsHandler : MonoBehaviour {
         llptmData = FirebaseDatabase.DefaultInstance.GetReference("llptm");
         llptmData.GetValueAsync().ContinueWith(task => {
             if (task.IsFaulted) {
+                Debug.LogError("Could not load llptm chart data: " + task.Exception.GetBaseException().Message);
             } else if (task.IsCompleted) {
                 DataSnapshot snapshot = task.Result;
                 foreach (KeyValuePair<string, object> entry in snapshot.Value as Dictionary<string, object>)
@@ -94,6 +96,7 @@ public class CommsHandler : MonoBehaviour {
         gtlatclData = FirebaseDatabase.DefaultInstance.GetReference("gtlatcl");
         gtlatclData.GetValueAsync().ContinueWith(task => {
             if (task.IsFaulted) {
+                Debug.LogError("Could not load gtlatcl chart data: " + task.Exception.GetBaseException().Message);
             } else if (task.IsCompleted) {
                 DataSnapshot snapshot = task.Result;
                 foreach (KeyValuePair<string, object> entry in snapshot.Value as Dictionary<string, object>)
@@ -114,6 +117,7 @@ public class CommsHandler : MonoBehaviour {
         champData = FirebaseDatabase.DefaultInstance.GetReference("pts");
         champData.GetValueAsync().ContinueWith(task => {
             if (task.IsFaulted) {
+                Debug.LogError("Could not load championship data: " + task.Exception.GetBaseException().Message);
             } else if (task.IsCompleted) {
                 DataSnapshot snapshot = task.Result;
                 championship.ParseData(snapshot);

@@ -233,7 +233,7 @@ public class CarData
                     number_of_pits = v.ToString();
                     break;
                 case ("pitsnctod"):
-                    Convert.ToSingle(v);
+                    pitlane_since_tod = v.ToString();
                     break;
                 case ("pos"):
                     position = Convert.ToInt32(v);

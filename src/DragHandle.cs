@@ -123,7 +123,7 @@ public class DragHandle : MonoBehaviour , IBeginDragHandler, IDragHandler, IEndD
 			return;
 		sidePanel.isHidden = true;
             // Clicking toggles the panel. Below 1494 it goes to the top at 1620. Otherwise it goes
-            // to 280, and unlike the other targets that value is not scaled.
+            // to 280.
             if (targetArea.offsetMin.y * game.aspectCorrection < 1494)
             {
                 targetY = 1620/game.aspectCorrection;
@@ -131,7 +131,7 @@ public class DragHandle : MonoBehaviour , IBeginDragHandler, IDragHandler, IEndD
             }
             else
             {
-                targetY = 280;
+                targetY = 280/game.aspectCorrection;
                 isAnimating = true;
             }
     }

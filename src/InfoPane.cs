@@ -77,6 +77,8 @@ public class InfoPane : MonoBehaviour
             game.cars[i].btn = c;
 
         }
+        // New buttons take the driver offset of the tab on show.
+        SetTab(currentTab);
         // Throws if there are no cars.
         game.SetTargetCar(buttons[0].GetComponent<CarButton>());
 

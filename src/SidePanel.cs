@@ -52,8 +52,7 @@ public class SidePanel : MonoBehaviour,IPointerClickHandler {
     } else {
       rtHilite.anchoredPosition = new Vector2 (-2000, 0);
     }
-    // The last car's button position is not updated here.
-    for(int i = 0; i < game.cars.Count - 1; i++) {
+    for(int i = 0; i < game.cars.Count; i++) {
       cars [i].GetComponent<CarSideButton>().pos = game.cars [i].pos;
     }
   }

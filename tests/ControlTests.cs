@@ -143,6 +143,17 @@ public class PanelTests
         Assert.Equal(900, handle.targetArea.offsetMin.y, 0);
         Assert.Equal(900 / 1920f, Camera.main.rect.y, 3);
         race.NoErrors();
+
+        // A taller screen: the canvas is matched on width, so reference units are scaled by aspectCorrection 0.8.
+        var tall = new Race(3);
+        tall.Write();
+        tall.scene = Scene.Build(tall.file, 1080, 2400);
+        Engine.Run(1);
+        handle = tall.game.dragHandle;
+        handle.OnPointerClick(null);
+        Engine.Run(3);
+        Assert.Equal(280 / 0.8f, handle.targetArea.offsetMin.y, 0);
+        Assert.Equal(280 / 1920f, Camera.main.rect.y, 3);
     }
 
     [Fact]

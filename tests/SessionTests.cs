@@ -94,6 +94,7 @@ public class SessionInfoTests
     {
         var race = new Race(3).Start();
         Game game = race.game;
+        game.ui.scrollContentLdrBd.anchoredPosition = new Vector2(-1100, 0); // the leaderboard shows its third driver tab
         race.Edit(r => r.td["lb_st"] = "E", 0.1f);
         Assert.Equal("RACE OVER", game.statusBar.tfStatus.text);
         Assert.True(game.ui.btnQuit.activeSelf);
@@ -108,6 +109,7 @@ public class SessionInfoTests
         Assert.Equal(3, game.sidePanel.transform.childCount - 1);
         Assert.Equal(3, race.scene.championship.transform.childCount);
         Assert.Equal(new[] { "AAA", "BBB", "NEW" }, race.Rows().Select(r => r.tfCode[0].text));
+        Assert.All(race.Rows(), r => Assert.Equal(1400, r.driverRect.anchoredPosition.x));
         race.NoErrors();
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Firebase Unity SDK and the Realtime Database server. The database is a JSON file:
 // https://<databaseId>.firebaseio.com/ is read from <databaseId>.json in FirebaseDatabase.Folder.
-// No network. As a server answers over the network, a read and the first data of a listener arrive on
+// No network. A read fails while the file can't be read, as it would while the server can't be reached.
+// As a server answers over the network, a read and the first data of a listener arrive on
 // a later frame of the engine's loop; listeners are raised there when the file changes on disk.
 using System;
 using System.Collections.Generic;
@@ -152,11 +153,16 @@ namespace Firebase.Database
 
         DataSnapshot Snapshot(out string text) => new DataSnapshot(Key, new DataSnapshot(null, db.Read(out text)).Child(path).Value);
 
-        /// <summary>The answer arrives at the start of the next frame.</summary>
+        /// <summary>The answer arrives at the start of the next frame; the read fails while the database file can't be read.</summary>
         public Task<DataSnapshot> GetValueAsync()
         {
             var answer = new TaskCompletionSource<DataSnapshot>();
-            NextFrame(() => answer.SetResult(Snapshot(out _)));
+            NextFrame(() =>
+            {
+                DataSnapshot s = Snapshot(out string text);
+                if (text == null) answer.SetException(new IOException("Can't reach the database at " + db.FilePath));
+                else answer.SetResult(s);
+            });
             return answer.Task;
         }
 

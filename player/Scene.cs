@@ -20,11 +20,11 @@ public class Scene
     public SlideToPos sideSlide;
     public Button chartButton, topCameraButton;
 
-    /// <summary>Builds the scene on the database file path (its folder holds the database, its name is the database id), on a screen of the given size.</summary>
-    public static Scene Build(string databaseFile, int screenWidth = 1080, int screenHeight = 1920)
+    /// <summary>Builds the scene on the database file path (its folder holds the database, its name is the database id), on a screen 1080 wide and of the given height.</summary>
+    public static Scene Build(string databaseFile, int screenHeight = 1920)
     {
         Engine.Reset();
-        Screen.SetResolution(screenWidth, screenHeight, false);
+        Screen.SetResolution(1080, screenHeight, false);
         Firebase.Database.FirebaseDatabase.Folder = Path.GetDirectoryName(Path.GetFullPath(databaseFile));
         var s = new Scene();
         Transform canvas = Rect("Canvas", null, 0, 0, 1080, 1920);

@@ -145,11 +145,7 @@ public class PanelTests
         race.NoErrors();
 
         // A taller screen: the canvas is matched on width, so reference units are scaled by aspectCorrection 0.8.
-        var tall = new Race(3);
-        tall.Write();
-        tall.scene = Scene.Build(tall.file, 1080, 2400);
-        Engine.Run(1);
-        handle = tall.game.dragHandle;
+        handle = new Race(3).Start(1, 2400).game.dragHandle;
         handle.OnPointerClick(null);
         Engine.Run(3);
         Assert.Equal(280 / 0.8f, handle.targetArea.offsetMin.y, 0);

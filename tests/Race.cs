@@ -56,11 +56,11 @@ public class Race
 
     public void Write() => File.WriteAllText(file, JsonSerializer.Serialize(new { td, pts, gtlatcl, llptm }));
 
-    /// <summary>Writes the file, builds the player's scene on it and runs the given seconds.</summary>
-    public Race Start(float seconds = 1)
+    /// <summary>Writes the file, builds the player's scene on it, on a screen of the given height, and runs the given seconds.</summary>
+    public Race Start(float seconds = 1, int screenHeight = 1920)
     {
         Write();
-        scene = Scene.Build(file);
+        scene = Scene.Build(file, screenHeight);
         Engine.Run(seconds);
         return this;
     }

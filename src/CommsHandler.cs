@@ -169,7 +169,6 @@ public class CommsHandler : MonoBehaviour {
             game.panelConnecting.SetActive(true);
             hasValues = false;
             InitializeFirebase();
-        } else {
         }
     }
 }

@@ -71,12 +71,6 @@ public class CarData
     /// </summary>
     public void TimingUpdate(string[] args, object v)
     {
-        // These locals are never read afterwards.
-        float ltpt = last_pass_time;
-        float ttn = time_to_next;
-        double ltod = last_pass_tod;
-        string msg = "not set";
-
         foreach (KeyValuePair<string, object> kvp in ((Dictionary<string, object>)v))
         {
             switch (kvp.Key)
@@ -199,18 +193,13 @@ public class CarData
                 case ("gtn"):
                     // A value that cannot be parsed leaves 0, because TryParse sets its out value
                     // to 0 on failure.
-                    if (!float.TryParse(v.ToString(), out gap_to_next))
-                    {
-                    }
+                    float.TryParse(v.ToString(), out gap_to_next);
                     break;
                 case ("gtnd"):
                     gap_to_next_display = v.ToString();
                     break;
                 case ("gtp"):
-                    if (!float.TryParse(v.ToString(), out gap_to_previous))
-                    {
-                    }
-
+                    float.TryParse(v.ToString(), out gap_to_previous);
                     break;
                 case ("gtpd"):
                     gap_to_previous_display = v.ToString();
@@ -599,8 +588,8 @@ public class LeaderboardData
         if (!cars.ContainsKey(carID))
         {
 
-            CarData CarToAdd = new CarData(carID);
-            cars.Add(carID, CarToAdd);
+            CarData carToAdd = new CarData(carID);
+            cars.Add(carID, carToAdd);
             // numCars follows the count of distinct cars seen and sets the size of the points
             // table.
             numCars = cars.Count;

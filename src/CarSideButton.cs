@@ -21,7 +21,7 @@ public class CarSideButton : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         pos = car.pos;
-        tfPos.text = (pos).ToString();
+        tfPos.text = pos.ToString();
         pitted = car.pitting;
         // Pit background slides to 0 when pitting, -200 otherwise, 10% of the gap per frame.
         int pitPos = pitted ? 0 : -200;

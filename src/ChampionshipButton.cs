@@ -46,7 +46,7 @@ public class ChampionshipButton : MonoBehaviour
     {
         // Eases toward row predChPos, 80 units per place downward; position 1 sits at y 0,
         // position 3 at y -160. Factor 7.5 per second.
-        rt.anchoredPosition = Vector2.Lerp(rt.anchoredPosition, new Vector2(0f, (predChPos - 1) * (-80)), Time.deltaTime * 0.5f * 15f);
+        rt.anchoredPosition = Vector2.Lerp(rt.anchoredPosition, new Vector2(0f, (predChPos - 1) * -80), Time.deltaTime * 7.5f);
 
     }
 

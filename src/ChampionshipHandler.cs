@@ -201,7 +201,7 @@ public class ChampionshipHandler : MonoBehaviour
     private void ParseDriver(DataSnapshot chData, bool inRace)
     {
         ChampionshipData cd = new ChampionshipData(chData);
-        GameObject go = (GameObject)Instantiate(champButtonPrefab);
+        GameObject go = Instantiate(champButtonPrefab);
         ChampionshipButton cb = go.GetComponent<ChampionshipButton>();
         cb.cd = cd;
         // Passing false keeps the prefab's local layout rather than its world position.

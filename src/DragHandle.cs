@@ -67,8 +67,7 @@ public class DragHandle : MonoBehaviour , IBeginDragHandler, IDragHandler, IEndD
     {
         // Touch position is turned into reference units, clamped, then scaled. Update eases toward
         // this target instead of jumping.
-        float move = Mathf.Clamp(data.position.y / game.screenScale, 280, 1620)/game.aspectCorrection;
-        targetY = move;
+        targetY = Mathf.Clamp(data.position.y / game.screenScale, 280, 1620)/game.aspectCorrection;
     }
 
     public void StartAnimation()

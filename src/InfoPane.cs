@@ -53,9 +53,9 @@ public class InfoPane : MonoBehaviour
         selectionHilite.transform.SetParent(transform);
 
         SetScrollTopPos(0);
-        foreach (GameObject car in buttons)
+        foreach (GameObject button in buttons)
         {
-            Destroy(car);
+            Destroy(button);
         }
 
         buttons = new GameObject[game.cars.Count];
@@ -65,16 +65,16 @@ public class InfoPane : MonoBehaviour
 
         for (int i = 0; i < game.cars.Count; i++)
         {
-            buttons[i] = (GameObject)Instantiate(buttonPrefab);
-            Image g = buttons[i].GetComponent<Image>();
+            buttons[i] = Instantiate(buttonPrefab);
+            Image image = buttons[i].GetComponent<Image>();
             buttons[i].transform.SetParent(carButtons);
-            CarButton c = buttons[i].GetComponent<CarButton>();
-            c.transform.GetComponent<RectTransform>().localScale = Vector3.one;
-            c.Populate(game.comms.leaderboard.cars[i]);
-            g.rectTransform.anchoredPosition = new Vector2(0, i * -80);
-            c.targetCar = game.cars[i].transform;
+            CarButton carButton = buttons[i].GetComponent<CarButton>();
+            carButton.transform.GetComponent<RectTransform>().localScale = Vector3.one;
+            carButton.Populate(game.comms.leaderboard.cars[i]);
+            image.rectTransform.anchoredPosition = new Vector2(0, i * -80);
+            carButton.targetCar = game.cars[i].transform;
 
-            game.cars[i].btn = c;
+            game.cars[i].btn = carButton;
 
         }
         // New buttons take the driver offset of the tab on show.

@@ -51,12 +51,12 @@ public class TabHandler : MonoBehaviour {
 
   //hPos is our scroll rect's position, used to update tab position, smooth out transitions
   public void ProcessScroll(float hPos){
-    int v = 0;
+    int thresholdsPassed = 0;
     //horizontal positions of all the tab thresholds between 0 (leftmost) and 1 (rightmost)
     for (int i = 0; i < dragThreshholds.Length; i++) {
       if (hPos > dragThreshholds [i]) {
-        v++;
-        selectedTab = v / 2;
+        thresholdsPassed++;
+        selectedTab = thresholdsPassed / 2;
       }
     }
 
@@ -65,28 +65,28 @@ public class TabHandler : MonoBehaviour {
 
       //curve velocity for smoothing
       float velocity = (scrollPane.sr.velocity.x / scrollPane.sr.content.rect.width);
-      // Even v means between two tabs' ranges, where the pane should snap; it brakes hard there
-      // and coasts freely inside a tab.
-      snapping = (v % 2 == 0);
+      // An even count means between two tabs' ranges, where the pane should snap; it brakes hard
+      // there and coasts freely inside a tab.
+      snapping = (thresholdsPassed % 2 == 0);
       if (snapping) {
         scrollPane.sr.decelerationRate = 0.005f;
       } else {
         scrollPane.sr.decelerationRate = 0.9f;
       }
 
-      // Snaps only when slow and past the first pair, so v - 1 is a valid index.
-      if (Mathf.Abs (velocity) < 0.4f && !ui.dragging && snapping && v > 1) {
-        float distLeft = hPos - dragThreshholds [v - 1];
-        float distRight = dragThreshholds [v] - hPos;
+      // Snaps only when slow and past the first pair, so thresholdsPassed - 1 is a valid index.
+      if (Mathf.Abs (velocity) < 0.4f && !ui.dragging && snapping && thresholdsPassed > 1) {
+        float distLeft = hPos - dragThreshholds [thresholdsPassed - 1];
+        float distRight = dragThreshholds [thresholdsPassed] - hPos;
   
           
         // Moves toward the nearer threshold and sets the tab on that side.
         if (distLeft > distRight) {
-          scrollPane.sr.horizontalNormalizedPosition = Mathf.Lerp (scrollPane.sr.horizontalNormalizedPosition, dragThreshholds [v], Time.deltaTime * snapSpeed);
-          selectedTab = v/2;
+          scrollPane.sr.horizontalNormalizedPosition = Mathf.Lerp (scrollPane.sr.horizontalNormalizedPosition, dragThreshholds [thresholdsPassed], Time.deltaTime * snapSpeed);
+          selectedTab = thresholdsPassed / 2;
         } else {
-          scrollPane.sr.horizontalNormalizedPosition = Mathf.Lerp (scrollPane.sr.horizontalNormalizedPosition, dragThreshholds [v - 1], Time.deltaTime * snapSpeed);
-          selectedTab = v / 2 - 1;
+          scrollPane.sr.horizontalNormalizedPosition = Mathf.Lerp (scrollPane.sr.horizontalNormalizedPosition, dragThreshholds [thresholdsPassed - 1], Time.deltaTime * snapSpeed);
+          selectedTab = thresholdsPassed / 2 - 1;
         }
       }
     }

@@ -42,12 +42,12 @@ public class DragHandle : MonoBehaviour , IBeginDragHandler, IDragHandler, IEndD
 	        animSpeed += Time.deltaTime * 2.5f;
         if (targetArea != null)
         {
-            float temp = targetArea.offsetMin.y;
+            float currentY = targetArea.offsetMin.y;
 
-            if (Mathf.Abs(temp - targetY) > 0.5f)
+            if (Mathf.Abs(currentY - targetY) > 0.5f)
             {
                 
-                SetYPosition(Mathf.Lerp(temp, targetY, Time.deltaTime * animSpeed));
+                SetYPosition(Mathf.Lerp(currentY, targetY, Time.deltaTime * animSpeed));
             }
             else
             {

@@ -53,8 +53,8 @@ public class CamMover : MonoBehaviour {
                 ct.target.localPosition -= transform.right * sideVel * panSpeed.x * panSpeedScalar * Time.deltaTime;
 
                 // The limit is half the bounds' x scale, e.g. scale 1000 allows 500 from the
-                // default position; beyond it the offset from the default position is scaled down by
-                // the overshoot ratio.
+                // default position; beyond it the offset from the default position is scaled down
+                // by the overshoot ratio.
                 float currentDist = (ct.target.position- ct.topCamTargetDefaultPosition).magnitude;
                 float max = ct.target.transform.lossyScale.x/2;
                 float scalar = currentDist/max;
